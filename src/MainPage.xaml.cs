@@ -27,8 +27,9 @@ namespace VelroTia
             MainPageViewModel = new ViewModels.MainPageViewModel();
             BindingContext = MainPageViewModel;
             // The server address is rewritten on every appearance, so any other value stored under
-            // "IP" is replaced when this page shows again.
-            Application.Current.Properties["IP"] = "http://203.0.113.10:5000";
+            // "IP" is replaced when this page shows again. VELROTIA_IP, where set, names another
+            // server.
+            Application.Current.Properties["IP"] = Environment.GetEnvironmentVariable("VELROTIA_IP") ?? "http://203.0.113.10:5000";
         }
         private async void Button_OnClicked(object sender, EventArgs e)
         {

@@ -127,6 +127,8 @@ namespace VelroTia.ViewModels
         public static Stream GetStreamFromUrl(string url)
         {
             byte[] imageData = null;
+            // VELROTIA_GRAFICOS, where set, names another server for the pin icons.
+            url = url.Replace("https://chart.apis.google.com", Environment.GetEnvironmentVariable("VELROTIA_GRAFICOS") ?? "https://chart.apis.google.com");
 
             using (var wc = new System.Net.WebClient())
             {

@@ -1,4 +1,3 @@
-using VelroTia.Clases;
 using VelroTia.ViewModels;
 using System;
 using System.Net.Http;
@@ -39,6 +38,7 @@ namespace VelroTia.Views
                 SendBackButtonPressed();
                 return;
             }
+            AltoGrilla();
         }
 
         private async void BtnGraba_OnClicked(object sender, EventArgs e)

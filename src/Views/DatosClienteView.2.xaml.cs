@@ -26,10 +26,21 @@ namespace VelroTia.Views
             InitializeComponent();
             // The template must be set before the binding context so the list builds its cards
             // with this layout from the first items.
-            UltimasGestionesListView.ItemTemplate = UltimasGestionesTemplate();
+            AsignaPlantillas();
             DatosClienteViewModel = new DatosClientesViewModel();
             BindingContext = DatosClienteViewModel;
             
+        }
+
+        /// <summary>
+        /// Every constructor ends here, so the last visits, phones and photos lists use the same
+        /// row templates whichever data the page was opened with.
+        /// </summary>
+        private void AsignaPlantillas()
+        {
+            UltimasGestionesListView.ItemTemplate = UltimasGestionesTemplate();
+            TelefonosListView.ItemTemplate = new DataTemplate(LoadDataTemplate);
+            ListViewImagenes.ItemTemplate = new DataTemplate(LoadDataTemplateDIRECCIONES);
         }
 
         private DataTemplate UltimasGestionesTemplate()

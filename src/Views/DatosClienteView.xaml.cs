@@ -8,20 +8,10 @@ using Xamarin.Forms.Xaml;
 
 namespace VelroTia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DatosClienteView : CarouselPage
     {
         public ViewModels.DatosClientesViewModel DatosClienteViewModel;
 
-
-        /// <summary>
-        /// Parameterless form leaves every field empty and sets no global keys, so the map buttons
-        /// report that the person is not loaded.
-        /// </summary>
-        public DatosClienteView()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Fills the page from a HojaModel; the CarteraModel constructor below does the same field
@@ -100,6 +90,7 @@ namespace VelroTia.Views
             // read GlobalCodPersona, so they only work after one of the data constructors has run.
             Xamarin.Forms.Application.Current.Properties["GlobalFac"] = hojaModel.FACTURA;
             Xamarin.Forms.Application.Current.Properties["GlobalCodPersona"] = hojaModel.COD_PERSONA;
+            AsignaPlantillas();
         }
 
         public DatosClienteView(CarteraModel carteraModel)
@@ -162,17 +153,7 @@ namespace VelroTia.Views
 
             Xamarin.Forms.Application.Current.Properties["GlobalFac"] = carteraModel.FACTURA;
             Xamarin.Forms.Application.Current.Properties["GlobalCodPersona"] = carteraModel.COD_PERSONA;
-        }
-
-        /// <summary>
-        /// The view model is fetched here rather than in a constructor, so every constructor,
-        /// including the parameterless one, gets it before the buttons use it; the photo list is
-        /// reloaded each time the page appears.
-        /// </summary>
-        protected override async void OnAppearing()
-        {
-            DatosClienteViewModel = DatosClientesViewModel.Instancia;
-            ListViewImagenes.ItemsSource = await DatosClienteViewModel.FotosList();
+            AsignaPlantillas();
         }
 
         async void ListViewImagenes_OnItemSelected(object sender, SelectedItemChangedEventArgs e)

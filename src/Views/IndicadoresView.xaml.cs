@@ -1,4 +1,3 @@
-using VelroTia.Model;
 using VelroTia.ViewModels;
 using Newtonsoft.Json;
 using System;

@@ -1,0 +1,89 @@
+// Stand-in for FFImageLoading's CachedImage (Xamarin.FFImageLoading.Forms), which no registry
+// serves here. It is a plain Xamarin.Forms Image that holds the caching options as set.
+using System;
+using Xamarin.Forms;
+
+namespace FFImageLoading.Forms
+{
+    public class CachedImage : Image
+    {
+        public static readonly BindableProperty LoadingPlaceholderProperty = BindableProperty.Create(
+            nameof(LoadingPlaceholder), typeof(ImageSource), typeof(CachedImage), null);
+
+        public static readonly BindableProperty ErrorPlaceholderProperty = BindableProperty.Create(
+            nameof(ErrorPlaceholder), typeof(ImageSource), typeof(CachedImage), null);
+
+        public static readonly BindableProperty CacheDurationProperty = BindableProperty.Create(
+            nameof(CacheDuration), typeof(TimeSpan), typeof(CachedImage), TimeSpan.Zero);
+
+        public static readonly BindableProperty RetryCountProperty = BindableProperty.Create(
+            nameof(RetryCount), typeof(int), typeof(CachedImage), 0);
+
+        public static readonly BindableProperty RetryDelayProperty = BindableProperty.Create(
+            nameof(RetryDelay), typeof(int), typeof(CachedImage), 0);
+
+        public static readonly BindableProperty DownsampleToViewSizeProperty = BindableProperty.Create(
+            nameof(DownsampleToViewSize), typeof(bool), typeof(CachedImage), false);
+
+        public ImageSource LoadingPlaceholder
+        {
+            get => (ImageSource)GetValue(LoadingPlaceholderProperty);
+            set => SetValue(LoadingPlaceholderProperty, value);
+        }
+
+        public ImageSource ErrorPlaceholder
+        {
+            get => (ImageSource)GetValue(ErrorPlaceholderProperty);
+            set => SetValue(ErrorPlaceholderProperty, value);
+        }
+
+        /// <summary>How long a loaded picture would stay cached ("50" in XAML is 50 days).</summary>
+        public TimeSpan CacheDuration
+        {
+            get => (TimeSpan)GetValue(CacheDurationProperty);
+            set => SetValue(CacheDurationProperty, value);
+        }
+
+        public int RetryCount
+        {
+            get => (int)GetValue(RetryCountProperty);
+            set => SetValue(RetryCountProperty, value);
+        }
+
+        /// <summary>Milliseconds between retries.</summary>
+        public int RetryDelay
+        {
+            get => (int)GetValue(RetryDelayProperty);
+            set => SetValue(RetryDelayProperty, value);
+        }
+
+        public bool DownsampleToViewSize
+        {
+            get => (bool)GetValue(DownsampleToViewSizeProperty);
+            set => SetValue(DownsampleToViewSizeProperty, value);
+        }
+    }
+
+    /// <summary>Turns "name.png" into a file source and an http(s) address into a uri source.</summary>
+    public class ImageSourceConverter : TypeConverter
+    {
+        public override bool CanConvertFrom(Type sourceType)
+        {
+            return sourceType == typeof(string);
+        }
+
+        public override object ConvertFromInvariantString(string value)
+        {
+            if (value == null)
+            {
+                return null;
+            }
+            if (Uri.TryCreate(value, UriKind.Absolute, out var uri)
+                && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
+            {
+                return ImageSource.FromUri(uri);
+            }
+            return ImageSource.FromFile(value);
+        }
+    }
+}
