@@ -157,7 +157,8 @@ namespace Xamarin.Forms.Platform.Terminal
         /// <summary>
         /// Waits until the app is idle: no queued or running main-thread work, no outstanding
         /// async void operation (unless the app waits on an alert), no background task or post,
-        /// and then a quiet thread pool for 100 ms (or 2 s of the rest being idle). False on timeout.
+        /// and then no new post nor queued thread-pool work for 100 ms (or 2 s of the rest being
+        /// idle). False on timeout.
         /// </summary>
         public bool EsperarInactivo(TimeSpan maximo, Func<bool> esperaAlerta)
         {
@@ -169,11 +170,9 @@ namespace Xamarin.Forms.Platform.Terminal
             TimeSpan? inactivoDesde = null;
             TimeSpan? quietoDesde = null;
             long envios = -1;
-            long completados = -1;
             while (reloj.Elapsed < maximo)
             {
                 long e = Interlocked.Read(ref _envios) + Fondo.Envios;
-                long c = ThreadPool.CompletedWorkItemCount;
                 if (Ocupado(esperaAlerta()))
                 {
                     inactivoDesde = null;
@@ -182,7 +181,7 @@ namespace Xamarin.Forms.Platform.Terminal
                 else
                 {
                     inactivoDesde ??= reloj.Elapsed;
-                    bool quieto = e == envios && c == completados && ThreadPool.PendingWorkItemCount == 0;
+                    bool quieto = e == envios && ThreadPool.PendingWorkItemCount == 0;
                     quietoDesde = quieto ? quietoDesde ?? reloj.Elapsed : null;
                     if (reloj.Elapsed - quietoDesde >= TimeSpan.FromMilliseconds(100)
                         || reloj.Elapsed - inactivoDesde >= TimeSpan.FromSeconds(2))
@@ -191,7 +190,6 @@ namespace Xamarin.Forms.Platform.Terminal
                     }
                 }
                 envios = e;
-                completados = c;
                 Thread.Sleep(10);
             }
             return false;
