@@ -24,8 +24,8 @@ namespace VelroTia.Views
                 if (answer)
                 {
                     // The path is read before the source is cleared, since clearing it would lose
-                    // the only copy of the file name.
-                    var Ruta = ImageViewerDel.Source.ToString();
+                    // the only copy of the file name; the source shows it as "File: path".
+                    var Ruta = ImageViewerDel.Source.ToString().Replace("File:", "").Trim();
                     // The image is detached from the view first so the file is no longer shown
                     // when it is deleted.
                     ImageViewerDel.Source = "";

@@ -49,7 +49,9 @@ api.MapGet("hoja/{gestor}", (string gestor) => DelGestor(hoja, gestor));
 api.MapGet("cartera/{gestor}", (string gestor) => DelGestor(cartera, gestor));
 api.MapGet("ubicaciones/{gestor}", (string gestor) => DelGestor(ubicaciones, gestor));
 api.MapGet("ultimasgestiones/{gestor}", (string gestor) => DelGestor(ultimasGestiones, gestor));
-api.MapGet("verificaciones/{gestor}", (string gestor) => DelGestor(verificaciones, gestor));
+// A verification already done (one was posted for that person) is no longer handed out.
+api.MapGet("verificaciones/{gestor}", (string gestor) => DelGestor(verificaciones, gestor)
+    .Where(v => !Copia(verificacionesRecibidas).Any(r => Igual(Texto(r, "COD_PERSONA"), Texto(v, "COD_CLIENTEH")))).ToList());
 api.MapGet("telefonos/{gestor}", (string gestor) => DelGestor(telefonos, gestor));
 api.MapGet("tiposubicaciones", () => tiposUbicaciones);
 api.MapGet("tiposgestiones", () => tiposGestiones);
