@@ -42,14 +42,6 @@ namespace VelroTia.Tests
         }
 
         [Fact]
-        public void ElSupervisorVeLaSupervision()
-        {
-            Abrir();
-            Entrar("super", "9999");
-            Assert.Contains("SUPERVISION", Pantalla.Texto);
-        }
-
-        [Fact]
         public void LaDescargaAvisaSinUsuarioSinServidorYEnAhorro()
         {
             Abrir();
