@@ -50,8 +50,11 @@ api.MapGet("cartera/{gestor}", (string gestor) => DelGestor(cartera, gestor));
 api.MapGet("ubicaciones/{gestor}", (string gestor) => DelGestor(ubicaciones, gestor));
 api.MapGet("ultimasgestiones/{gestor}", (string gestor) => DelGestor(ultimasGestiones, gestor));
 // A verification already done (one was posted for that person) is no longer handed out.
-api.MapGet("verificaciones/{gestor}", (string gestor) => DelGestor(verificaciones, gestor)
-    .Where(v => !Copia(verificacionesRecibidas).Any(r => Igual(Texto(r, "COD_PERSONA"), Texto(v, "COD_CLIENTEH")))).ToList());
+api.MapGet("verificaciones/{gestor}", (string gestor) =>
+{
+    var hechas = Copia(verificacionesRecibidas);
+    return DelGestor(verificaciones, gestor).Where(v => !hechas.Any(r => Igual(Texto(r, "COD_PERSONA"), Texto(v, "COD_CLIENTEH")))).ToList();
+});
 api.MapGet("telefonos/{gestor}", (string gestor) => DelGestor(telefonos, gestor));
 api.MapGet("tiposubicaciones", () => tiposUbicaciones);
 api.MapGet("tiposgestiones", () => tiposGestiones);
@@ -127,8 +130,9 @@ api.MapPost("UploadImage", async (HttpRequest peticion) =>
         lista.Add((nombre, memoria.ToArray()));
     }
     // The server's log says what arrived, as the company's does.
-    Console.WriteLine("Imagen " + nombre + " recibida para " + cedula);
-    return Results.Text("Imagen " + nombre + " recibida para " + cedula);
+    var recibida = "Imagen " + nombre + " recibida para " + cedula;
+    Console.WriteLine(recibida);
+    return Results.Text(recibida);
 });
 
 api.MapGet("indicadores", () =>
@@ -263,7 +267,6 @@ IResult Guardar(List<JsonObject> recibidas, JsonObject fila, string ruta, string
     {
         return Results.BadRequest("Falta " + campo);
     }
-    _ = fila.Count;
     int numero;
     lock (candado)
     {
