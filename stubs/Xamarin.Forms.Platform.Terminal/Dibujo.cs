@@ -2,6 +2,7 @@
 // text lines, one per visible element, and keeps what each number stands for.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -164,7 +165,7 @@ namespace Xamarin.Forms.Platform.Terminal
                 case ActivityIndicator x:
                     return x.IsRunning ? "Cargando..." : null;
                 case Image x:
-                    return "Imagen: " + Archivo(x.Source);
+                    return "Imagen: " + Archivo(x.Source) + (x.Scale == 1 ? "" : string.Format(CultureInfo.InvariantCulture, " (x{0:0.##}, movida {1:0.#},{2:0.#})", x.Scale, x.TranslationX, x.TranslationY));
                 case ListView x:
                     var filas = ((ITemplatedItemsView<Cell>)x).TemplatedItems.Count;
                     return "Lista: " + filas + (filas == 1 ? " fila" : " filas") + (x.IsRefreshing ? " (actualizando)" : "");

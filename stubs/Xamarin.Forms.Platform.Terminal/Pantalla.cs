@@ -28,6 +28,7 @@ namespace Xamarin.Forms.Platform.Terminal
             "  elegir N opción     elige en un selector (número u opción) o la fila de una lista que contenga el texto (pick)\n" +
             "  fecha N aaaa-mm-dd  pone la fecha de un selector de fecha (date)\n" +
             "  refrescar N         tira hacia abajo para actualizar la lista N (refresh)\n" +
+            "  pellizcar N e [x y] pellizca N (o lo que la contiene) con escala e en x,y de 0 a 1; sin x,y en el centro (pinch)\n" +
             "  atras               botón atrás del teléfono (back)\n" +
             "  si | no             responde la alerta pendiente; también vale el texto de la opción (yes/no)\n" +
             "  reanudar            la app pasa a segundo plano y vuelve (resume)\n" +
@@ -35,7 +36,7 @@ namespace Xamarin.Forms.Platform.Terminal
             "  salir               cierra la app, como el fin de la entrada (quit)\n" +
             "  ?                   esta ayuda (help)\n";
 
-        static readonly string[] Verbos = { "", "tocar", "tap", "escribir", "type", "elegir", "pick", "fecha", "date", "refrescar", "refresh" };
+        static readonly string[] Verbos = { "", "tocar", "tap", "escribir", "type", "elegir", "pick", "fecha", "date", "refrescar", "refresh", "pellizcar", "pinch" };
 
         static Pantalla _actual;
 
@@ -520,6 +521,10 @@ namespace Xamarin.Forms.Platform.Terminal
                 case "date":
                     PonerFecha(linea, texto);
                     break;
+                case "pellizcar":
+                case "pinch":
+                    Pellizcar(linea, texto);
+                    break;
                 default:
                     Refrescar(linea);
                     break;
@@ -580,6 +585,50 @@ namespace Xamarin.Forms.Platform.Terminal
                 default:
                     AgregarAviso("La línea " + linea.Numero + " no se toca: " + linea.Texto);
                     break;
+            }
+        }
+
+        /// <summary>
+        /// Two fingers spread (scale over 1) or close on the view of the line, or the nearest one
+        /// holding it that takes a pinch, at x,y (0 to 1 across it). The page is laid out on the
+        /// screen's size first, as a phone does when it shows it.
+        /// </summary>
+        void Pellizcar(Linea linea, string texto)
+        {
+            var partes = texto.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(p => double.TryParse(p, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : double.NaN).ToArray();
+            var elemento = linea.Objeto as Element;
+            while (elemento != null && !(elemento is View v && v.GestureRecognizers.OfType<PinchGestureRecognizer>().Any()))
+            {
+                elemento = elemento.Parent;
+            }
+            var vista = (View)elemento;
+            if (vista == null || (partes.Length != 1 && partes.Length != 3) || partes.Any(double.IsNaN) || partes[0] <= 0)
+            {
+                AgregarAviso(vista == null ? "La línea " + linea.Numero + " no se pellizca: " + linea.Texto : "Pellizco: pellizcar N escala [x y]");
+                return;
+            }
+            var pagina = PaginaMostrada();
+            Desplegar(pagina);
+            pagina.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+            var punto = partes.Length == 3 ? new Point(partes[1], partes[2]) : new Point(0.5, 0.5);
+            foreach (IPinchGestureController gesto in vista.GestureRecognizers.OfType<PinchGestureRecognizer>().ToList())
+            {
+                gesto.SendPinchStarted(vista, punto);
+                gesto.SendPinch(vista, partes[0], punto);
+                gesto.SendPinchEnded(vista);
+            }
+        }
+
+        /// <summary>Marks every element as drawn by the platform, which Xamarin.Forms waits for before it lays them out.</summary>
+        static void Desplegar(Element elemento)
+        {
+            if (elemento is VisualElement visual)
+            {
+                visual.IsPlatformEnabled = true;
+            }
+            foreach (var hijo in ((IElementController)elemento).LogicalChildren)
+            {
+                Desplegar(hijo);
             }
         }
 

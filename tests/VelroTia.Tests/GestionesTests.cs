@@ -120,6 +120,21 @@ namespace VelroTia.Tests
         }
 
         [Fact]
+        public void LaFotoSeAmpliaAlrededorDelPellizcoSinDejarVacioSuLugar()
+        {
+            AbrirLista();
+            Elegir("Lista", "GARCIA");
+            Elegir("Lista", "fachada", Numero("Texto: Fotos"));
+            // The picture fills 320x600 of the 360x640 screen; its centre stays under the fingers.
+            Assert.Contains("fachada.jpg (x2, movida -160,-300)", Enviar("pellizcar 1 2"));
+            // Closing the fingers at the bottom right corner would pull the picture off its top
+            // left; it stops at the edge.
+            Assert.Contains("fachada.jpg (x1.2, movida 0,0)", Enviar("pellizcar 1 0.6 1 1"));
+            Assert.Matches(@"fachada\.jpg\n", Enviar("pellizcar 1 0.5"));
+            SinErrores();
+        }
+
+        [Fact]
         public void SoloHayBotonesDeRutaParaLasUbicacionesQueTiene()
         {
             AbrirLista();
