@@ -289,16 +289,14 @@ namespace VelroTia.Data
             GestionesModel lastPoint = await database.Table<GestionesModel>().OrderByDescending(x => x.SECUENCIA).FirstOrDefaultAsync();
             try
             {
-                // With an empty table, the counter becomes 1, but the model keeps whatever
-                // SECUENCIA it already carries, because the assignment only happens in the else
-                // branch.
+                // With an empty table, the first action gets 1.
                 if (lastPoint == null)
                     _sequenceCounter = 1;
                 else
                 {
                     _sequenceCounter = lastPoint.SECUENCIA + 1;
-                    gestionesModel.SECUENCIA = _sequenceCounter;
                 }
+                gestionesModel.SECUENCIA = _sequenceCounter;
                 return await database.InsertAsync(gestionesModel);
             }
             catch (Exception e)

@@ -27,7 +27,7 @@ namespace VelroTia.Helpers
             // A new client per call, with a three-minute limit, because image archives can be
             // large.
             var handler = new HttpClientHandler();
-            var client = new HttpClient(handler);
+            using var client = new HttpClient(handler);
 
             client.Timeout = TimeSpan.FromMinutes(3);
             try

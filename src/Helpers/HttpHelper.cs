@@ -17,10 +17,10 @@ namespace VelroTia.Helpers
         public async Task<string> GetRestServiceDataAsync(string ServiceAdress)
         {
 
-            HttpClient _httpClient = new HttpClient();
+            using HttpClient _httpClient = new HttpClient();
             _httpClient.Timeout = TimeSpan.FromMinutes(3);
             _httpClient.BaseAddress = new Uri(ServiceAdress);
-            HttpResponseMessage response = await _httpClient.GetAsync(_httpClient.BaseAddress);
+            using HttpResponseMessage response = await _httpClient.GetAsync(_httpClient.BaseAddress);
             response.EnsureSuccessStatusCode();
             return await response.Content.ReadAsStringAsync();
         }
@@ -32,11 +32,11 @@ namespace VelroTia.Helpers
         public async Task<string> PostJsonStringAsync<T>(string ServiceAdress, T objEnvio)
         {
             string json = JsonConvert.SerializeObject(objEnvio);
-            HttpClient _httpClient = new HttpClient();
-            var httpcontent = new StringContent(json, Encoding.UTF8, "application/json");
+            using HttpClient _httpClient = new HttpClient();
+            using var httpcontent = new StringContent(json, Encoding.UTF8, "application/json");
 
             _httpClient.BaseAddress = new Uri(ServiceAdress);
-            HttpResponseMessage response = await _httpClient.PostAsync(_httpClient.BaseAddress, httpcontent);
+            using HttpResponseMessage response = await _httpClient.PostAsync(_httpClient.BaseAddress, httpcontent);
             response.EnsureSuccessStatusCode();            
             return response.StatusCode.ToString();
         }
