@@ -166,6 +166,10 @@ namespace VelroTia
             {
                 return ex.ToString();
             }
+            finally
+            {
+                DeviceDisplay.KeepScreenOn = false;
+            }
         }
         public async Task<string> SincronizaVerificacion(string Url, HistoriaPersonaModel _verificacionRealizada)
         {
@@ -202,10 +206,13 @@ namespace VelroTia
                     }
                     _verificacionRealizada.SINCRONIZADO = "S";
                     await Database.ActualizaVerificacionEnviada(_verificacionRealizada);
+                    Resultado = "OK";
                 }
-                // Any reply that reaches this line reports "OK" to the caller, whether or not it
-                // was "Created". Only "Created" marks the record as sent locally.
-                Resultado = "OK";
+                else
+                {
+                    // Only "Created" marks the record as sent locally and reports "OK".
+                    Resultado = "Verificacion no grabada: " + Resultado;
+                }
             }
             catch (Exception ex)
             {

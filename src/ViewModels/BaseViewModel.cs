@@ -55,7 +55,7 @@ namespace VelroTia.ViewModels
 
             try
             {
-                var ping = new Ping();
+                using var ping = new Ping();
                 // This blocks the calling thread for up to 3.5 seconds while waiting for the
                 // reply.
                 var Ip = ping.Send(_srv, 3500);

@@ -52,19 +52,17 @@ namespace VelroTia.ViewModels
                         List<CuotasModel> Cuotas = JsonConvert.DeserializeObject<List<CuotasModel>>(R);
                         if (Cuotas.Count == 0)
                         {
-                            // IsBusy stays true and KeepScreenOn stays on when this branch returns
-                            // early.
                             return "0";
                         }
 
                         foreach (CuotasModel Item in Cuotas)
                         {
                             int x = await App.Database.GrabaCuotas(Item);
-                            // Stops at the first row that is not saved. Rows already written stay
-                            // in the database, so the next call sees a count above zero and skips
-                            // the download.
+                            // Stops at the first row that is not saved. Rows already written are
+                            // deleted, so the next call downloads them all again.
                             if (x <= 0)
                             {
+                                await App.Database.EliminarCuotas(_codComprobante);
                                 return "Error";
                             }
                         }
@@ -77,7 +75,6 @@ namespace VelroTia.ViewModels
                     }
 
                     CuotasModels = cuota_OBCO;
-                    IsBusy = false;
                     return "OK";
            
         }
@@ -85,6 +82,11 @@ namespace VelroTia.ViewModels
             {
                 Console.WriteLine(ex);
                 return ex.ToString();
+            }
+            finally
+            {
+                IsBusy = false;
+                DeviceDisplay.KeepScreenOn = false;
             }
          
     }

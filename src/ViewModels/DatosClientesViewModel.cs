@@ -107,14 +107,21 @@ namespace VelroTia.ViewModels
 
             // The loads run on a background task started from the constructor, so the constructor
             // returns before any data arrives. They run in order; an exception in one skips the
-            // ones after it and is not observed. The "GlobalFac" and "GlobalCodPersona" keys must
+            // ones after it and is only logged. The "GlobalFac" and "GlobalCodPersona" keys must
             // be set before the view model is created.
             Task tsk = new Task(async () =>
             {
-                await CargaGestiones(Application.Current.Properties["GlobalFac"].ToString());
-                await CargaImages(Application.Current.Properties["GlobalFac"].ToString());
-                await CargaUbicaciones(Application.Current.Properties["GlobalCodPersona"].ToString());
-                await CargaTelefonos(Application.Current.Properties["GlobalCodPersona"].ToString());
+                try
+                {
+                    await CargaGestiones(Application.Current.Properties["GlobalFac"].ToString());
+                    await CargaImages(Application.Current.Properties["GlobalFac"].ToString());
+                    await CargaUbicaciones(Application.Current.Properties["GlobalCodPersona"].ToString());
+                    await CargaTelefonos(Application.Current.Properties["GlobalCodPersona"].ToString());
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex);
+                }
             });
             tsk.Start();
 
@@ -194,7 +201,7 @@ namespace VelroTia.ViewModels
             try
             {
                 // If getting the current position fails, the last known position is used instead.
-                // Anything that throws there is swallowed by the outer catch, and no map opens.
+                // Anything that throws there goes on to the caller, which shows it.
                 Location ubiactual = new Location();
                 try
                 {
@@ -217,6 +224,7 @@ namespace VelroTia.ViewModels
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
         public async Task CargaImages(String _Fac)
@@ -229,9 +237,8 @@ namespace VelroTia.ViewModels
 
             foreach (var Item in pictures)
             {
-                // A photo belongs to the invoice when its full path contains the invoice code
-                // anywhere, not only in the file name.
-                if (Item.Contains(_Fac))
+                // A photo belongs to the invoice when its file name contains the invoice code.
+                if (Path.GetFileName(Item).Contains(_Fac))
                 {
                     Images_OBCO.Add(Item);
                 }

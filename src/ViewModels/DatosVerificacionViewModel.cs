@@ -65,9 +65,9 @@ namespace VelroTia.ViewModels
                 .Where(s => (s.EndsWith(".jpg") || s.EndsWith(".bmp") || s.EndsWith(".jpeg")));
             foreach (var item in list)
             {
-                // Plain substring match on the full path: a short code like "12" also matches
-                // "112" or a folder name.
-                if (item.Contains(_Fac) && item.Contains(_codPer))
+                // Plain substring match on the file name: a short code like "12" also matches
+                // "112".
+                if (Path.GetFileName(item).Contains(_Fac) && Path.GetFileName(item).Contains(_codPer))
                 { imagenes.Add(item); }
             }
 

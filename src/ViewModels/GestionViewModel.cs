@@ -171,7 +171,7 @@ namespace VelroTia.ViewModels
 
         /// <summary>
         /// Posts each deferred instalment of the comprobante in turn and deletes them locally only
-        /// when the final value of respuesta is "OK".
+        /// when the server created every one of them.
         /// </summary>
         public async Task<String> SincronizaDiferidas(String Url, String codcomp)
         {
@@ -182,12 +182,17 @@ namespace VelroTia.ViewModels
             {
                 foreach (CuotasModel cuota in await App.Database.ObtenerCuotasDiferidas(codcomp))
                 {
-                    // respuesta is overwritten by every post, so only the last response decides
-                    // whether the local rows are deleted.
+                    // The first instalment the server does not create stops the run, and nothing
+                    // is deleted.
                     respuesta = await service.PostJsonStringAsync<CuotasModel>(Url + "/api/Formapago", cuota);
                     if (respuesta == "Created")
                     {
                         respuesta = "OK";
+                    }
+                    else
+                    {
+                        respuesta = "Cuota no grabada: " + respuesta;
+                        break;
                     }
                 }
             }

@@ -28,7 +28,7 @@ namespace VelroTia.ViewModels
         /// </summary>
         public async Task<String> SincronizaIndicadores(String UriBase)
         {
-            // KeepScreenOn is never reset here, on success or on error.
+            // The screen stays on while the indicators download.
             DeviceDisplay.KeepScreenOn = true;
             IsBusy = true;
             try
@@ -63,13 +63,16 @@ namespace VelroTia.ViewModels
                     _indicadores_OBCO.Add(ind);
                 }
                 Indicadores = _indicadores_OBCO;
-                IsBusy = false;
                 return "OK";
             }
             catch (Exception ex)
             {
-                // On exception IsBusy stays true and the error text is returned.
                 return ex.ToString();
+            }
+            finally
+            {
+                IsBusy = false;
+                DeviceDisplay.KeepScreenOn = false;
             }
 
         }

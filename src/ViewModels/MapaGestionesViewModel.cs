@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using VelroTia.Models;
@@ -79,9 +80,9 @@ namespace VelroTia.ViewModels
             Location location = await ObtenerUbicacionActual();
             Latitud = location.Latitude;
             Longitud = location.Longitude;
-            // ToString uses the current culture, so the decimal separator may be a comma, which
-            // would collide with the separator.
-            Coorini = Latitud.ToString() + "," + Longitud.ToString();
+            // The invariant culture keeps the decimal separator a dot, apart from the comma
+            // between the two.
+            Coorini = Latitud.ToString(CultureInfo.InvariantCulture) + "," + Longitud.ToString(CultureInfo.InvariantCulture);
         }
         public async Task CargaUsuarios()
         {
@@ -96,11 +97,12 @@ namespace VelroTia.ViewModels
 
         /// <summary>
         /// Fetches the visits of one collector between two dates; the dates go into the URL path
-        /// exactly as given.
+        /// exactly as given. Returns "OK", or the error's message.
         /// </summary>
-        public async Task ConsultarDatos(String UriBase, String Gestor, String fchIni, String fchFin)
+        public async Task<String> ConsultarDatos(String UriBase, String Gestor, String fchIni, String fchFin)
         {
             IsBusy = true;
+            String respuesta = "OK";
             HttpHelper service = new HttpHelper();
             try
             {
@@ -114,10 +116,11 @@ namespace VelroTia.ViewModels
             }
             catch (Exception ex)
             {
-                // On error the previous list is kept and only written to the console.
                 System.Console.WriteLine(ex);
+                respuesta = ex.Message;
             }
             IsBusy = false;
+            return respuesta;
         }
 
 

@@ -85,7 +85,14 @@ namespace VelroTia.ViewModels
         {
             Task task = new Task(async () =>
             {
-                await Cuenta();
+                try
+                {
+                    await Cuenta();
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex);
+                }
             });
             task.Start();
         }
@@ -175,8 +182,8 @@ namespace VelroTia.ViewModels
             try
             {
                 rspBodega = await service.PostJsonStringAsync<HistoriaPersonaModel>(Url + "/api/grabaverificacion", _verificacionRealizada);
-                // Any other reply, even a non-created one, still ends up as "OK" below, and the
-                // record stays unsynced to be sent on the next run.
+                // Any other reply is not "OK", and the record stays unsynced to be sent on the
+                // next run.
                 if (rspBodega == "Created")
                 {
                     var imagenes = await App.Database.ObtenerImagenes(_verificacionRealizada.COD_PERSONA);
@@ -197,8 +204,12 @@ namespace VelroTia.ViewModels
                     }
                     _verificacionRealizada.SINCRONIZADO = "S";
                     await App.Database.ActualizaVerificacionEnviada(_verificacionRealizada);
+                    rspBodega = "OK";
                 }
-                rspBodega = "OK";
+                else
+                {
+                    rspBodega = "Verificacion no grabada: " + rspBodega;
+                }
             }
             catch (Exception ex)
             {

@@ -109,8 +109,16 @@ namespace VelroTia.ViewModels
             });
             Task task = new Task(async () =>
             {
-                // Needs Properties["GlobalCodPersona"] to be set before this view model is built.
-                await CargaImagenes(Xamarin.Forms.Application.Current.Properties["GlobalCodPersona"].ToString());
+                // Needs Properties["GlobalCodPersona"] to be set before this view model is built;
+                // failures are only logged.
+                try
+                {
+                    await CargaImagenes(Xamarin.Forms.Application.Current.Properties["GlobalCodPersona"].ToString());
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.ToString());
+                }
             });
             task.Start();
         }
@@ -186,7 +194,8 @@ namespace VelroTia.ViewModels
         }
         /// <summary>
         /// Same as the sync screen's version, except the marked record is saved with
-        /// GrabaVerificacionRealizada.
+        /// GrabaVerificacionRealizada. Returns "OK" only when the server created it and took
+        /// every photo.
         /// </summary>
         public async Task<string> SincronizaVerificacion(string Url, HistoriaPersonaModel _verificacionRealizada)
         {
@@ -210,8 +219,12 @@ namespace VelroTia.ViewModels
                     }
                     _verificacionRealizada.SINCRONIZADO = "S";
                     await App.Database.GrabaVerificacionRealizada(_verificacionRealizada);
+                    rspBodega = "OK";
                 }
-                rspBodega = "OK";
+                else
+                {
+                    rspBodega = "Verificacion no grabada: " + rspBodega;
+                }
             }
             catch (Exception ex)
             {

@@ -90,6 +90,8 @@ namespace VelroTia.Views
                          }
                      }             
                 }                             
+                // A selection with no item, or one of the other list, opens nothing.
+                CarteraViewModel.IsBusy = false;
             }
             catch (Exception ex)
             {

@@ -158,9 +158,10 @@ namespace VelroTia.Views
 
         async void ListViewImagenes_OnItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            // The selected item's string form is passed to the viewer; SelectedItem becomes null
-            // when a selection is cleared, which would throw here.
-            await Navigation.PushModalAsync(new Viewer(e.SelectedItem.ToString()));
+            // The selected item's string form is passed to the viewer; SelectedItem is null when a
+            // selection is cleared, and then nothing opens.
+            if (e.SelectedItem != null)
+                await Navigation.PushModalAsync(new Viewer(e.SelectedItem.ToString()));
         }
 
         private async void BtnMakeGestion_OnClicked(object sender, EventArgs e)
@@ -212,19 +213,19 @@ namespace VelroTia.Views
             }
         }
 
-        private void ButtonTlf_OnClicked(object sender, EventArgs e)
+        private async void ButtonTlf_OnClicked(object sender, EventArgs e)
         {
             try
             {
                 // The number to dial travels in the button's CommandParameter, which must be a
-                // TelefonosGestorModel; a wrong type or a failed dial is only written to the
-                // console, so the tap silently does nothing.
+                // TelefonosGestorModel; a wrong type or a failed dial is shown to the user.
                 var Num = ((TelefonosGestorModel) ((ImageButton) sender).CommandParameter).NUMERO_TELEFONO;
                 PhoneDialer.Open(Num);
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex);
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
     }

@@ -186,6 +186,10 @@ namespace VelroTia.Views
                                     else
                                     {
                                         GestionViewModel.IsBusy = false;
+                                        // The phone stays saved and is sent with the next sync.
+                                        await DisplayAlert("Gestion Enviada", "Gestion Grabada y sincronizada Exitosamente, no se pudo sincronizar el Telefono", "OK");
+                                        await Navigation.PopToRootAsync(true);
+                                        Application.Current.Properties.Remove("AuxNomGestion");
                                     }
                                 }
                                 else if (GestionViewModel.EsActualizacion && GestionViewModel.EsDiferimiento)
@@ -216,6 +220,9 @@ namespace VelroTia.Views
                                             else
                                             {
                                                 GestionViewModel.IsBusy = false;
+                                                await DisplayAlert("Gestion Enviada", "Gestion Grabada y sincronizada Exitosamente, Cuotas Grabadas, no se pudo sincronizar el Telefono", "OK");
+                                                await Navigation.PopToRootAsync(true);
+                                                Application.Current.Properties.Remove("AuxNomGestion");
                                             }
                                         }
                                         else
@@ -255,7 +262,7 @@ namespace VelroTia.Views
                                         {
                                             GestionViewModel.IsBusy = false;
 
-                                            await DisplayAlert("Gestion Enviada", "Gestion Grabada y sincronizada Exitosamente", "OK");
+                                            await DisplayAlert("Error", "Gestion Grabada y sincronizada Exitosamente, no se pudieron grabar las cuotas diferidas", "OK");
                                             await Navigation.PopToRootAsync(true);
                                             Application.Current.Properties.Remove("AuxNomGestion");
                                         }
@@ -275,12 +282,26 @@ namespace VelroTia.Views
                                     Application.Current.Properties.Remove("AuxNomGestion");
                                 }
                             }
+                            else if (grabaGestionCons > 0)
+                            {
+                                GestionViewModel.IsBusy = false;
+
+                                // Saved on the device, it is sent with the next sync.
+                                await DisplayAlert("Gestion Grabada", "Gestion Grabada Exitosamente, no se pudo sincronizar", "OK");
+                                await Navigation.PopToRootAsync(true);
+                                Application.Current.Properties.Remove("AuxNomGestion");
+                            }
                             else
                             {
                                 GestionViewModel.IsBusy = false;
 
                                 await DisplayAlert("Error", "No se pudo grabar la Gestion", "OK");
                             }
+                        }
+                        else if (grabaGestionCons <= 0)
+                        {
+                            GestionViewModel.IsBusy = false;
+                            await DisplayAlert("Error", "No se pudo grabar la Gestion", "OK");
                         }
                         else
                         {

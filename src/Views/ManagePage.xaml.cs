@@ -86,10 +86,14 @@ namespace VelroTia.Views {
                                             location.Latitude + "," + location.Longitude));
             } catch(Exception exception) {
                 // Any failure getting the current fix falls back to the last known location, which
-                // can be null; that case is not caught here.
+                // can be null too.
                 location = await ManagePageViewModel.ObtenerUltimaUbicacion();
-                await Launcher.TryOpenAsync(new Uri("https://www.google.com/maps/search/?api=1&query=" +
-                                            location.Latitude + "," + location.Longitude));
+                if (location != null) {
+                    await Launcher.TryOpenAsync(new Uri("https://www.google.com/maps/search/?api=1&query=" +
+                                                location.Latitude + "," + location.Longitude));
+                } else {
+                    await DisplayAlert("Error", "Debe Tener encendida la Ubicacion del teléfono", "OK");
+                }
             }
         }
 

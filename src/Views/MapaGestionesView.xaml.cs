@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.GoogleMaps;
@@ -28,10 +29,13 @@ namespace VelroTia.Views {
             BindingContext = MapaGestionesViewModel;
             await MapaGestionesViewModel.CargaUsuarios();
             Xamarin.Essentials.Location current = await MapaGestionesViewModel.ObtenerUbicacionActual();
-            MapView.MoveToRegion(
-                MapSpan.FromCenterAndRadius(
-                    new Position(current.Latitude,current.Longitude),
-                    Distance.FromKilometers(10)));
+            // With the location off there is no position to centre on.
+            if (current != null) {
+                MapView.MoveToRegion(
+                    MapSpan.FromCenterAndRadius(
+                        new Position(current.Latitude,current.Longitude),
+                        Distance.FromKilometers(10)));
+            }
         }
 
         private async void BtnVer_OnClicked(object sender, EventArgs e) {
@@ -39,9 +43,10 @@ namespace VelroTia.Views {
                 await DisplayAlert("Error", "Para poder continuar, debe apagar el modo ahorro de energia", "OK");
             }
             else if (pkCobrador.SelectedItem != null) {
-                // Pins are cleared before the IP and connectivity checks, so the map empties even
-                // when loading then stops with an error.
+                // Pins and their count are cleared before the IP and connectivity checks, so the
+                // map empties even when loading then stops with an error.
                 MapView.Pins.Clear();
+                lblnumGest.Text = "";
                 string ip = "";
                 int p = 0;
                 if (Application.Current.Properties.ContainsKey("IP")) {
@@ -49,13 +54,16 @@ namespace VelroTia.Views {
                     if (MapaGestionesViewModel.CheckInternet(ip)) {
                         // Dates are sent as yyyy-MM-dd, and the collector as the text of the
                         // selected item.
-                        await MapaGestionesViewModel.ConsultarDatos(
+                        var respuesta = await MapaGestionesViewModel.ConsultarDatos(
                         ip + "/api/",
                         pkCobrador.SelectedItem.ToString(),
                         fchIni.Date.ToString("yyyy-MM-dd"),
                         fchFin.Date.ToString("yyyy-MM-dd")
                     );
-                        if (MapaGestionesViewModel.ListaRealizadasModels.Count > 0) {
+                        if (respuesta != "OK") {
+                            await DisplayAlert("Error", respuesta, "OK");
+                        }
+                        else if (MapaGestionesViewModel.ListaRealizadasModels.Count > 0) {
                             foreach (var model in MapaGestionesViewModel.ListaRealizadasModels) {
                                 // Entries with LAT == 0 are skipped. They get no pin, no number,
                                 // and are not counted in the label.
@@ -84,7 +92,7 @@ namespace VelroTia.Views {
                                             };
                                             MapView.Pins.Add(pin);
                                         }
-                                        else if (MapaGestionesViewModel.ListaRealizadasModels.Count - p == 0) {
+                                        else if (MapaGestionesViewModel.ListaRealizadasModels.Count(m => m.LAT != 0) - p == 0) {
                                             var pin = new Pin {
                                                 Label = model.CLIENTE,
                                                 Position = position,

@@ -33,9 +33,8 @@ namespace VelroTia.Views
             }
             else
             {
-                // Requires the "IP" application property to be set; the dictionary indexer throws
-                // if the key is absent.
-                if (SincronizaViewModel.CheckInternet(Application.Current.Properties["IP"].ToString()))
+                // Without the "IP" application property there is no server to reach.
+                if (Application.Current.Properties.ContainsKey("IP") && SincronizaViewModel.CheckInternet(Application.Current.Properties["IP"].ToString()))
                 {
                     string res = await SincronizaViewModel.SincronizarTodo();
                     // SincronizarTodo reports success only as the exact string "OK"; any other

@@ -62,6 +62,7 @@ namespace VelroTia.Views
                 else
                 {
                     await DisplayAlert("Error", "No se pudo cargar la variable GlobalCodPersona", "OK");
+                    return;
                 }
                 // Reloads the image list after every capture attempt so a new photo appears in the
                 // ListView.
@@ -158,6 +159,11 @@ namespace VelroTia.Views
                                         objHistoriaPersonaModel.SINCRONIZADO = "S";
                                         await DisplayAlert("Verificacion Grabada", "Verificacion Grabada y sincronizada Exitosamente", "OK");
                                     }
+                                    else
+                                    {
+                                        // Saved on the device, it is sent with the next sync.
+                                        await DisplayAlert("Verificacion Grabada", "Verificacion Grabada Exitosamente, no se pudo sincronizar", "OK");
+                                    }
                                 }
                                 else
                                 {
@@ -178,6 +184,7 @@ namespace VelroTia.Views
                             }
                             catch (Exception error)
                             {
+                                VerificacionViewModel.IsBusy = false;
                                 await DisplayAlert("Error", error.ToString(), "OK");
                             }
                         }

@@ -53,8 +53,9 @@ namespace VelroTia.Views
             var user = "";
 
             this.IsBusy = true;
-            // The "IP" property must already be stored; the indexer throws if the key is missing.
-            ip = Application.Current.Properties["IP"].ToString();
+            // Without a stored "IP" property there is no server to reach.
+            if (Application.Current.Properties.ContainsKey("IP"))
+                ip = Application.Current.Properties["IP"].ToString();
             if (VerificacionesViewModel.CheckInternet(ip))
             {
                 if (Application.Current.Properties.ContainsKey("AuxUser"))
@@ -63,10 +64,14 @@ namespace VelroTia.Views
                 if (VerificacionesViewModel.ServidorActivo(ip))
                 {
                     var cad = await VerificacionesViewModel.SincronizaVerificaciones(ip+"/api/", user);
+                    this.IsBusy = false;
                     await DisplayAlert("Información", cad, "OK");
                 }
                 else
+                {
+                    this.IsBusy = false;
                     await DisplayAlert("ERROR", "No tiene una conexion de datos", "OK");
+                }
             }
             else
             {

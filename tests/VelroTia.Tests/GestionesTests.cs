@@ -223,6 +223,17 @@ namespace VelroTia.Tests
             Assert.Single(App.Database.TelefonosSinSincronizar().Result);
             Assert.Equal("S", App.Database.ObtenerCartera("FAC004").Result.GESTIONADO);
             Assert.Equal(0f, Indicador("NUM_GESTIONES"));
+
+            // With network but no server answering, the visit is kept to be sent later.
+            Environment.SetEnvironmentVariable("VELROTIA_RED", null);
+            Application.Current.Properties["IP"] = "http://127.0.0.1:1";
+            Tocar("GESTIONES");
+            Elegir("Lista", "GARCIA");
+            NuevaGestion("familiar", "MENSAJE");
+            Llenar("CLIENTE", "NO ABRE LA PUERTA");
+            Assert.Contains("Menú de Opciones", Tocar("Botón: Grabar"));
+            Assert.Equal("[Gestion Grabada] Gestion Grabada Exitosamente, no se pudo sincronizar", Aviso);
+            Assert.Equal(2, App.Database.GestionesSinSincronizar().Result.Count);
             SinErrores();
         }
 
@@ -278,6 +289,7 @@ namespace VelroTia.Tests
             NuevaGestion("diferi", "DIFERIMIENTO");
             Assert.Contains("== GestionPage", Tocar("Seleccionar cuotas a Diferir"));
             Assert.Contains("ya se le realizo el Diferimiento", Aviso);
+            Assert.False(Xamarin.Essentials.DeviceDisplay.KeepScreenOn);
             SinErrores();
         }
 

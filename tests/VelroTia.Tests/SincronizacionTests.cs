@@ -74,11 +74,27 @@ namespace VelroTia.Tests
             Tocar("Botón: Cargar Gestiones");
             Assert.Contains("Debe seleccionar un Gestor", Aviso);
             Elegir("Selector", "JPEREZ");
-            Enviar("fecha " + Numero("Fecha") + " " + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"));
+            Enviar("fecha " + Numero("Fecha: ") + " " + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"));
             Tocar("Botón: Cargar Gestiones");
             var mapa = Pantalla.Texto;
             Assert.Contains("GARCIA MORA LUIS ALBERTO", mapa);
             Assert.Contains("MENSAJE CON FAMILIAR", mapa);
+
+            // The server stops answering: the map says so and keeps no earlier pins, and the
+            // indicators stop loading.
+            Application.Current.Properties["IP"] = "http://127.0.0.1:1";
+            Tocar("Botón: Cargar Gestiones");
+            Assert.StartsWith("[Error]", Aviso);
+            Assert.DoesNotContain("GARCIA MORA LUIS ALBERTO", Pantalla.Texto);
+            Enviar("atras");
+            Tocar("Botón: INDICADORES");
+            Assert.DoesNotContain("Cargando...", Pantalla.Texto);
+            Assert.False(Xamarin.Essentials.DeviceDisplay.KeepScreenOn);
+
+            // With the location off, the map opens with no centre.
+            Enviar("atras");
+            Environment.SetEnvironmentVariable("VELROTIA_GPS", null);
+            Assert.Contains("Mapa: sin región", Tocar("Botón: GESTIONES EN MAPA"));
             SinErrores();
         }
 

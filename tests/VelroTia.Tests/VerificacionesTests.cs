@@ -61,6 +61,7 @@ namespace VelroTia.Tests
             Assert.False(File.Exists(Descargada("VER100_1798765432_1.jpg")));
             Tocar("Sincronizar Verificaciones");
             Assert.Equal("[Información] DATOS SINCRONIZADOS EXITOSAMENTE", Aviso);
+            Assert.False(Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last().IsBusy);
             Assert.Contains("Lista: 2 filas", Pantalla.Texto);
             Assert.True(File.Exists(Descargada("VER100_1798765432_1.jpg")));
 
@@ -171,6 +172,17 @@ namespace VelroTia.Tests
             Assert.DoesNotContain(Ortiz, Pantalla.Texto);
             Tocar("Sincronizar Verificaciones");
             Assert.Contains("Debe tener una conexion de red activa", Aviso);
+
+            // With network but no server answering, the verification is kept to be sent later.
+            Environment.SetEnvironmentVariable("VELROTIA_RED", null);
+            Xamarin.Forms.Application.Current.Properties["IP"] = "http://127.0.0.1:1";
+            Elegir("Lista", "PAZMIÑO");
+            Tocar("Realizar Verificacion");
+            Elegir("Selector", "BUENO");
+            Escribir("Editor", "Trabaja ahi");
+            Grabar();
+            Assert.Equal("[Verificacion Grabada] Verificacion Grabada Exitosamente, no se pudo sincronizar", Aviso);
+            Assert.Equal(2, App.Database.VerifSinSincronizar().Result.Count);
             SinErrores();
         }
     }
