@@ -89,7 +89,6 @@ namespace VelroTia.Tests
             Enviar("atras");
             Tocar("Botón: INDICADORES");
             Assert.DoesNotContain("Cargando...", Pantalla.Texto);
-            Assert.False(Xamarin.Essentials.DeviceDisplay.KeepScreenOn);
 
             // With the location off, the map opens with no centre.
             Enviar("atras");

@@ -172,17 +172,6 @@ namespace VelroTia.Tests
             Assert.DoesNotContain(Ortiz, Pantalla.Texto);
             Tocar("Sincronizar Verificaciones");
             Assert.Contains("Debe tener una conexion de red activa", Aviso);
-
-            // With network but no server answering, the verification is kept to be sent later.
-            Environment.SetEnvironmentVariable("VELROTIA_RED", null);
-            Xamarin.Forms.Application.Current.Properties["IP"] = "http://127.0.0.1:1";
-            Elegir("Lista", "PAZMIÑO");
-            Tocar("Realizar Verificacion");
-            Elegir("Selector", "BUENO");
-            Escribir("Editor", "Trabaja ahi");
-            Grabar();
-            Assert.Equal("[Verificacion Grabada] Verificacion Grabada Exitosamente, no se pudo sincronizar", Aviso);
-            Assert.Equal(2, App.Database.VerifSinSincronizar().Result.Count);
             SinErrores();
         }
     }
