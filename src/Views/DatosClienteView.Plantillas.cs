@@ -39,8 +39,8 @@ namespace VelroTia.Views
         private void AsignaPlantillas()
         {
             UltimasGestionesListView.ItemTemplate = UltimasGestionesTemplate();
-            TelefonosListView.ItemTemplate = new DataTemplate(LoadDataTemplate);
-            ListViewImagenes.ItemTemplate = new DataTemplate(LoadDataTemplateDIRECCIONES);
+            TelefonosListView.ItemTemplate = new DataTemplate(LoadDataTemplateTelefonos);
+            ListViewImagenes.ItemTemplate = new DataTemplate(LoadDataTemplateImagenes);
         }
 
         private DataTemplate UltimasGestionesTemplate()

@@ -63,27 +63,4 @@ namespace FFImageLoading.Forms
             set => SetValue(DownsampleToViewSizeProperty, value);
         }
     }
-
-    /// <summary>Turns "name.png" into a file source and an http(s) address into a uri source.</summary>
-    public class ImageSourceConverter : TypeConverter
-    {
-        public override bool CanConvertFrom(Type sourceType)
-        {
-            return sourceType == typeof(string);
-        }
-
-        public override object ConvertFromInvariantString(string value)
-        {
-            if (value == null)
-            {
-                return null;
-            }
-            if (Uri.TryCreate(value, UriKind.Absolute, out var uri)
-                && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
-            {
-                return ImageSource.FromUri(uri);
-            }
-            return ImageSource.FromFile(value);
-        }
-    }
 }
