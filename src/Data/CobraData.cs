@@ -201,11 +201,8 @@ namespace VelroTia.Data
         public async Task<List<TiposGestionesModel>> BuscarTiposGestiones(string NomGestion) =>
             await database.Table<TiposGestionesModel>().Where(x => x.NOMBRE.Contains(NomGestion.ToUpper())).ToListAsync();
 
-        /// <summary>
-        /// This overload takes an int code and reads location types, not action types.
-        /// </summary>
-        public Task<TiposUbicacionesModel> ObtenerTipoGestion(int _cod_gestion) =>
-            database.Table<TiposUbicacionesModel>().Where(i => i.CODIGO == _cod_gestion).FirstAsync();
+        public Task<TiposUbicacionesModel> ObtenerTipoUbicacion(int _cod_ubicacion) =>
+            database.Table<TiposUbicacionesModel>().Where(i => i.CODIGO == _cod_ubicacion).FirstAsync();
 
         public async Task<int> GrabaTipoUbicacion(TiposUbicacionesModel tiposUbicacionesModel)
         {
@@ -213,7 +210,7 @@ namespace VelroTia.Data
 
             try
             {
-                tipoExistente = await ObtenerTipoGestion(tiposUbicacionesModel.CODIGO);
+                tipoExistente = await ObtenerTipoUbicacion(tiposUbicacionesModel.CODIGO);
 
                 // For the int key, 0 counts as absent, so a stored location type with CODIGO 0 is
                 // inserted again instead of updated.
@@ -375,8 +372,7 @@ namespace VelroTia.Data
             {
                 // The lookup is only started here. A missing number throws when the task is
                 // awaited by the caller, not inside this try.
-                Task<TelefonosModel> telefonoExistente = database.Table<TelefonosModel>().Where(i => i.NUMERO_TELEFONO == _fono).FirstAsync();
-                return telefonoExistente;
+                return database.Table<TelefonosModel>().Where(i => i.NUMERO_TELEFONO == _fono).FirstAsync();
             }
             catch (Exception e)
             {
@@ -433,7 +429,7 @@ namespace VelroTia.Data
             }
         }
 
-        public Task<int> ObtenerVerprb(string _codUnique) =>
+        public Task<int> ObtenerConteoVerificacion(string _codUnique) =>
             database.Table<VerificacionesModel>().Where(i => i.CODIGOUNI == _codUnique).CountAsync();
 
         public async Task<int> ActualizaVerificacion(string _codpersona)
@@ -466,7 +462,7 @@ namespace VelroTia.Data
                 // Upsert keyed on CODIGOUNI. A count of one or more means the row is updated, and
                 // a count of zero means it is inserted. Any failure returns 0 rather than
                 // throwing.
-                if (await ObtenerVerprb(verificacionesModel.CODIGOUNI) > 0)
+                if (await ObtenerConteoVerificacion(verificacionesModel.CODIGOUNI) > 0)
                 {
                     return await database.UpdateAsync(verificacionesModel);
                 }
@@ -726,7 +722,7 @@ namespace VelroTia.Data
         /// <summary>
         /// Returns the installments of this voucher that are still marked "N".
         /// </summary>
-        public async Task<List<CuotasModel>> cuotasSinSIncronizar(string _codComp) =>
+        public async Task<List<CuotasModel>> CuotasSinSincronizar(string _codComp) =>
             await database.Table<CuotasModel>().Where(x => x.SINCRONIZADO == "N" && x.COD_COMPROBANTE == _codComp).ToListAsync();
 
         public async Task<int> GrabaCuotas(CuotasModel _cuotasModel)
@@ -758,7 +754,7 @@ namespace VelroTia.Data
         public async Task<int> EliminarCuotas(string _codcom)
         {
             List<CuotasModel> _cuotas = new List<CuotasModel>();
-            int rowsAfected = 0;
+            int rowsAffected = 0;
             _cuotas = await ObtenerCuotas(_codcom);
             foreach(CuotasModel _cuota in _cuotas)
             {
@@ -767,15 +763,15 @@ namespace VelroTia.Data
                     // The running total counts deleted rows. Any single failure resets it to 0,
                     // but the loop still carries on with the remaining installments, so the result
                     // can undercount what was actually removed.
-                    rowsAfected = rowsAfected + await database.DeleteAsync(_cuota);
+                    rowsAffected = rowsAffected + await database.DeleteAsync(_cuota);
                 }
                 catch(Exception e)
                 {
-                    rowsAfected = 0;
+                    rowsAffected = 0;
                 }
             }
 
-            return rowsAfected;
+            return rowsAffected;
         }
 
         public async Task<int> GrabaTelefonosGestor(TelefonosGestorModel telefonosGestor)
@@ -790,7 +786,7 @@ namespace VelroTia.Data
             }
         }
 
-        public async Task<List<TelefonosGestorModel>> ObtenerTelefnonosGestor(string codPersona) =>
+        public async Task<List<TelefonosGestorModel>> ObtenerTelefonosGestor(string codPersona) =>
             await database.Table<TelefonosGestorModel>().Where(x => x.COD_CLIENTE == codPersona).OrderBy(x => x.COD_CLIENTE).ToListAsync();
 
         public async Task EliminaBase()

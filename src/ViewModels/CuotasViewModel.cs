@@ -69,7 +69,7 @@ namespace VelroTia.ViewModels
                     }
                     // The list shown always comes from the local database, whether or not anything
                     // was downloaded.
-                    foreach (var item in await App.Database.cuotasSinSIncronizar(_codComprobante))
+                    foreach (var item in await App.Database.CuotasSinSincronizar(_codComprobante))
                     {
                         cuota_OBCO.Add(item);
                     }

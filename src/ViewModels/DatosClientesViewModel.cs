@@ -159,7 +159,7 @@ namespace VelroTia.ViewModels
 
             var Telefonos_OBCO = new ObservableCollection<TelefonosGestorModel>();
          
-            var Telefonos =  await App.Database.ObtenerTelefnonosGestor(_codPersona);
+            var Telefonos =  await App.Database.ObtenerTelefonosGestor(_codPersona);
             foreach (var Item in Telefonos)
             {
                 Telefonos_OBCO.Add(Item);
