@@ -56,7 +56,7 @@ namespace VelroTia.Views
 
         }
 
-        private async void BtnHel_OnClicked(object sender, EventArgs e)
+        private async void BtnRespaldo_OnClicked(object sender, EventArgs e)
         {
             // Requires the "UserGlobal" application property to be set.
             EmailMessage mensaje = new EmailMessage()
@@ -66,7 +66,7 @@ namespace VelroTia.Views
                 Subject = "Respaldo DB" + Application.Current.Properties["UserGlobal"].ToString(),
                 To = { "respaldos@soporte.example" }
             };
-            string dbPath = Path.Combine(DependencyService.Get<IFileHelper>().GetLocalFilePath("cobrax.db3"));
+            string dbPath = DependencyService.Get<IFileHelper>().GetLocalFilePath("cobrax.db3");
             mensaje.Attachments.Add(new EmailAttachment(dbPath));
             await Email.ComposeAsync(mensaje);
         }
