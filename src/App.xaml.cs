@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using Plugin.Toast;
 using Plugin.Toast.Abstractions;
 using System.Threading.Tasks;
@@ -190,7 +191,7 @@ namespace VelroTia
                     foreach (ImagenesVerificacionModel itemImagen in imagenes)
                     {
 
-                        System.Collections.Generic.Dictionary<string, string> parameters = new System.Collections.Generic.Dictionary<string, string>();
+                        Dictionary<string, string> parameters = new Dictionary<string, string>();
                         // Each photo carries the person's COD_PERSONA in the "cedula" form field,
                         // the same code used to look the images up.
                         parameters.Add("cedula", _verificacionRealizada.COD_PERSONA);
@@ -199,7 +200,7 @@ namespace VelroTia
                             new FilePathItem("file", itemImagen.ubicacionImagen),
                             parameters,
                             null);
-                        if (respuesta.StatusCode != 200)
+                        if (respuesta.StatusCode != (int)HttpStatusCode.OK)
                         {
                             throw new System.Net.Http.HttpRequestException(respuesta.Message);
                         }

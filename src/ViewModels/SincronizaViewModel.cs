@@ -6,6 +6,7 @@ using System;
 using Plugin.FileUploader;
 using Xamarin.Forms;
 using Plugin.FileUploader.Abstractions;
+using System.Net;
 using System.Net.Http;
 using Xamarin.Essentials;
 
@@ -193,7 +194,7 @@ namespace VelroTia.ViewModels
                         // server can link it to the verification.
                         var parameters = new Dictionary<string, string> { { "cedula", _verificacionRealizada.COD_PERSONA } };
                         FileUploadResponse reps = await CrossFileUploader.Current.UploadFileAsync(Url + "/api/UploadImage", new FilePathItem("file", img.ubicacionImagen), parameters);
-                        if (reps.StatusCode != 200)
+                        if (reps.StatusCode != (int)HttpStatusCode.OK)
                         {
                             // A non-200 upload is thrown so the catch turns it into a non-"OK"
                             // result, and the verification is not marked as synced.
@@ -267,17 +268,17 @@ namespace VelroTia.ViewModels
         public async Task<string> CuentaTotalHoja()
         {
             int rspTotal = 0;
-            var CarteraTask = await App.Database.ObtenerHojasRuta();
-            rspTotal = CarteraTask.Count;
+            var hojasRuta = await App.Database.ObtenerHojasRuta();
+            rspTotal = hojasRuta.Count;
             TotalGestiones = rspTotal;
             return rspTotal.ToString();
         }
         public async Task<string> CuentaMitadHoja()
         {
             int rspTotal = 0;
-            var CarteraTask =  await App.Database.ObtenerHojasRuta();
+            var hojasRuta =  await App.Database.ObtenerHojasRuta();
             // Integer division rounds down, so 7 sheets give 3.
-            rspTotal = CarteraTask.Count / 2;
+            rspTotal = hojasRuta.Count / 2;
             MitadGestiones = rspTotal;
             return rspTotal.ToString();
         }

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
@@ -27,7 +28,6 @@ namespace VelroTia.ViewModels
         private ObservableCollection<ImagenesVerificacionModel> _images;
         private string _latitud;
         private string _longitud;
-        private bool _photoActive;
         private string _observaciones;
         public ICommand CommandBorrar { get; set; }
         public string Observaciones
@@ -211,7 +211,7 @@ namespace VelroTia.ViewModels
                     {
                         var parameters = new Dictionary<string, string> { { "cedula", _verificacionRealizada.COD_PERSONA } };
                         FileUploadResponse reps = await CrossFileUploader.Current.UploadFileAsync(Url + "/api/UploadImage", new FilePathItem("file", img.ubicacionImagen), parameters);
-                        if (reps.StatusCode != 200)
+                        if (reps.StatusCode != (int)HttpStatusCode.OK)
                         {
                             throw new HttpRequestException(reps.Message);
                         }
