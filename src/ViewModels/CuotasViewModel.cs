@@ -37,15 +37,12 @@ namespace VelroTia.ViewModels
             try
             {
                     var cuota_OBCO = new ObservableCollection<CuotasModel>();
-                    
-                    List<CuotasModel> list_cuota = new List<CuotasModel>();
 
                     // Goes to the server only when no instalments for this voucher are stored
                     // locally, so a second visit reads from the database alone.
                     if (await App.Database.ObtenerCantidadCuotas(_codComprobante) == 0)
                     {
                         var client = new HttpHelper();
-                        var download = new DownloadHttpHelper();
                         // The URL has the form IP/api/cuotas/{voucher}/{user}. A missing
                         // "UserGlobal" key throws here and ends up in the catch below.
                         String R = await client.GetRestServiceDataAsync(Application.Current.Properties["IP"]?.ToString() + "/api/cuotas/" + _codComprobante + "/" + Application.Current.Properties["UserGlobal"].ToString());

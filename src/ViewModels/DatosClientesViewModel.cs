@@ -207,9 +207,8 @@ namespace VelroTia.ViewModels
                 {
                     ubiactual = await ObtenerUbicacionActual();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    String rs = ex.Message;
                     ubiactual = await ObtenerUltimaUbicacion();
                 }
 

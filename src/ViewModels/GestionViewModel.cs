@@ -177,7 +177,6 @@ namespace VelroTia.ViewModels
         {
             String respuesta = "";
             HttpHelper service = new HttpHelper();
-            CuotasModel _cuota = new CuotasModel();
             try
             {
                 foreach (CuotasModel cuota in await App.Database.ObtenerCuotasDiferidas(codcomp))

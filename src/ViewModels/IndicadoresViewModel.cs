@@ -36,7 +36,6 @@ namespace VelroTia.ViewModels
                 await App.Database.VaciarTablaIndicadores();
 
                 HttpHelper service = new HttpHelper();
-                DownloadHttpHelper downloader = new DownloadHttpHelper();
                 List<IndicadoresModel> _indicadoresFull = JsonConvert.DeserializeObject<List<IndicadoresModel>>(await service.GetRestServiceDataAsync(UriBase + "indicadores"));
                 foreach (IndicadoresModel ind in _indicadoresFull)
                 {

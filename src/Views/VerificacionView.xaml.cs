@@ -93,7 +93,7 @@ namespace VelroTia.Views
             // SelectedItem is null when the selection is cleared, so only a real image opens the
             // viewer.
             if (imagenSelecionada != null)
-                await Navigation.PushModalAsync(new ViewerDelete(imagenSelecionada.ubicacionImagen.ToString()));
+                await Navigation.PushModalAsync(new ViewerDelete(imagenSelecionada.ubicacionImagen));
         }
 
         private async void BtnGrabar_OnClicked(object sender, EventArgs e)

@@ -30,7 +30,7 @@ namespace VelroTia.Views
             }
             catch (Exception exception)
             {
-                Console.WriteLine(exception);;
+                Console.WriteLine(exception);
                 throw;
             }
         }
