@@ -7,7 +7,7 @@ using Xunit;
 
 namespace VelroTia.Tests
 {
-    /// <summary>Jobs 4 to 7: route sheet and portfolio, client detail, recording a visit, deferring instalments.</summary>
+    /// <summary>The route sheet and portfolio, client detail, recording a visit, deferring instalments.</summary>
     public class GestionesTests : Prueba
     {
         void AbrirLista()

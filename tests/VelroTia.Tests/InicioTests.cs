@@ -4,7 +4,7 @@ using Xunit;
 namespace VelroTia.Tests
 {
     /// <summary>
-    /// Jobs 1 to 3: start, download a collector's data, log in offline.
+    /// Start, download a collector's data, log in offline.
     /// </summary>
     public class InicioTests : Prueba
     {

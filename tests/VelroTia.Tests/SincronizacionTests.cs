@@ -6,7 +6,7 @@ using Xunit;
 namespace VelroTia.Tests
 {
     /// <summary>
-    /// Jobs 10 to 12: the sync screen, supervision, and what happens on resume and log out.
+    /// The sync screen, supervision, and what happens on resume and log out.
     /// </summary>
     public class SincronizacionTests : Prueba
     {

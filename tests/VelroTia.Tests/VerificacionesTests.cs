@@ -7,7 +7,7 @@ using Xunit;
 namespace VelroTia.Tests
 {
     /// <summary>
-    /// Jobs 8 and 9: the verifications list, a verification's detail page, and doing it.
+    /// The verifications list, a verification's detail page, and doing it.
     /// </summary>
     public class VerificacionesTests : Prueba
     {
