@@ -58,8 +58,8 @@ namespace VelroTia.ViewModels
                 using var ping = new Ping();
                 // This blocks the calling thread for up to 3.5 seconds while waiting for the
                 // reply.
-                var Ip = ping.Send(_srv, 3500);
-                return Ip != null && Ip.Status == IPStatus.Success;
+                var respuesta = ping.Send(_srv, 3500);
+                return respuesta != null && respuesta.Status == IPStatus.Success;
             }
             catch
             {

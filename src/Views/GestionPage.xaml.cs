@@ -46,7 +46,7 @@ namespace VelroTia.Views
             }
         }
 
-        private async void SearchProdBtn_OnClicked(object sender, EventArgs e)
+        private async void SearchTipoGestionBtn_OnClicked(object sender, EventArgs e)
         {
             await Navigation.PushModalAsync(new TipoGestionView());
         }
